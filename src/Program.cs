@@ -10,6 +10,7 @@ namespace AnotherLevel
             {
                 // Under X, a full-screen start keeps an 800×480 window; a 480×800 window shows the phone's screen.
                 ((GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).IsFullScreen = false;
+                game.Components.Add(new MouseTouch(game));
                 game.Run();
             }
         }

@@ -95,16 +95,16 @@ namespace AnotherLevel.Tests
 
         public void Tap(int x, int y)
         {
-            Xdotool($"mousemove {x} {y} mousedown 1 sleep 0.2 mouseup 1");
+            Run("xdotool", $"mousemove {x} {y} mousedown 1 sleep 0.2 mouseup 1");
             Thread.Sleep(300);
         }
 
-        public static string Xdotool(string arguments)
+        public static string Run(string program, string arguments)
         {
-            using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { RedirectStandardOutput = true }))
+            using (Process process = Process.Start(new ProcessStartInfo(program, arguments) { RedirectStandardOutput = true }))
             {
-                string answer = xdotool.StandardOutput.ReadToEnd().Trim();
-                xdotool.WaitForExit();
+                string answer = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
                 return answer;
             }
         }
