@@ -97,12 +97,13 @@ namespace AnotherLevel
 
         void Game1_Activated(object sender, EventArgs e)
         {
-            
+            // The first activation comes before LoadContent, which creates and opens the session.
+            if (appSession != null) { appSession.open(); }
         }
 
         /// <summary>
-        /// Exiting and Deactivated both close the analytics session, which is opened only once, in
-        /// LoadContent; if the app returns from deactivation, nothing reopens it.
+        /// Exiting and Deactivated both close the analytics session, which LoadContent opens and
+        /// Activated opens again when the app returns from deactivation.
         /// </summary>
         void Game1_Exiting(object sender, EventArgs e)
         {
@@ -349,8 +350,8 @@ namespace AnotherLevel
                                 Color.White);
 
                 Vector2 vertBubblePosMixed = vertBubbleOrig + vertBubblePos;
-                // The full width is used as the height, so the bubble is drawn as a square.
-                float fullheight = vertBubble.Width;
+                // The bubble's length along the vertical tube is its height.
+                float fullheight = vertBubble.Height;
                 // Narrows the vertical bubble as the cross-axis tilt grows: Acc.X = 0.5 gives 75%
                 // of the width, and the clamp keeps it between half and full width.
                 float newWidth = (float)(int)MathHelper.Clamp((vertBubble.Width * (1f - Math.Abs((float)(Acc.X * .5f)))), vertBubble.Width / 2, vertBubble.Width);
@@ -379,10 +380,9 @@ namespace AnotherLevel
 
                 if (showMem == true)
                 {
-                    // The origin is measured from the live angle's text, not from the stored
-                    // value's, so the two can differ slightly when their digit counts differ.
-                    spriteBatch.DrawString(SmallFont, valX.ToString("#0.0") + "°", new Vector2(330, 50), Color.Red, (Acc.Y > 0) ? (-(Acc.X * 1.5f) + MathHelper.ToRadians(180)) * -1 : -(Acc.X * 1.5f), new Vector2(SmallFont.MeasureString(angleX.ToString("#0.0") + "°").X / 2, SmallFont.MeasureString(angleX.ToString("#0.0") + "°").Y / 2), 1.0f, SpriteEffects.None, 0);
-                    spriteBatch.DrawString(SmallFont, valY.ToString("#0.0") + "°", new Vector2(55, 750), Color.Red, (Acc.Y > 0) ? (-(Acc.X * 1.5f) + MathHelper.ToRadians(180)) * -1 : -(Acc.X * 1.5f), new Vector2(SmallFont.MeasureString(angleY.ToString("#0.0") + "°").X / 2, SmallFont.MeasureString(angleY.ToString("#0.0") + "°").Y / 2), 1.0f, SpriteEffects.None, 0);
+                    // The origin is the centre of the stored value's text, so it turns in place.
+                    spriteBatch.DrawString(SmallFont, valX.ToString("#0.0") + "°", new Vector2(330, 50), Color.Red, (Acc.Y > 0) ? (-(Acc.X * 1.5f) + MathHelper.ToRadians(180)) * -1 : -(Acc.X * 1.5f), new Vector2(SmallFont.MeasureString(valX.ToString("#0.0") + "°").X / 2, SmallFont.MeasureString(valX.ToString("#0.0") + "°").Y / 2), 1.0f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(SmallFont, valY.ToString("#0.0") + "°", new Vector2(55, 750), Color.Red, (Acc.Y > 0) ? (-(Acc.X * 1.5f) + MathHelper.ToRadians(180)) * -1 : -(Acc.X * 1.5f), new Vector2(SmallFont.MeasureString(valY.ToString("#0.0") + "°").X / 2, SmallFont.MeasureString(valY.ToString("#0.0") + "°").Y / 2), 1.0f, SpriteEffects.None, 0);
                 }
                 // Treats the device as level when either readout is within ±0.1°, not both, so a
                 // single level axis is enough to buzz.

@@ -16,6 +16,7 @@ namespace AnotherLevel.Tests
                 Assert.Contains("analytics open\nanalytics upload\n", run.Output);
                 Assert.Equal(Bubble, run.Pixel(230, 135));
                 Assert.Equal(Bubble, run.Pixel(49, 427));
+                Assert.Equal(Bubble, run.Pixel(49, 400)); // the 40×60 bubble is drawn 60 px tall
                 Assert.Equal(Bubble, run.Pixel(260, 399));
 
                 // Past the tube's end the horizontal bubble stops at -140 px, squashed to half height.

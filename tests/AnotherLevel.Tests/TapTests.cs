@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
@@ -30,8 +31,12 @@ namespace AnotherLevel.Tests
             {
                 Assert.Empty(RedXs(run, 250, 20, 150, 60));
                 run.Tap(50, 40);
-                Assert.NotEmpty(RedXs(run, 250, 20, 150, 60));
                 Assert.NotEmpty(RedXs(run, 0, 725, 120, 55));
+                // Level in X, the frozen 45.0° stays centred on (330, 50) beside the live 0.0°; its ink
+                // sits about 3 px left of the measured centre, as the ° sign's advance is wider than it.
+                run.Reading("0 -0.25 -0.8");
+                List<int> red = RedXs(run, 250, 20, 150, 60);
+                Assert.InRange((red.Min() + red.Max()) / 2.0, 324, 332);
 
                 run.Tap(50, 40);
                 Assert.Empty(RedXs(run, 250, 20, 150, 60));
@@ -86,13 +91,15 @@ namespace AnotherLevel.Tests
         }
 
         [Fact]
-        public void LosingFocusClosesAnalytics()
+        public void LosingFocusClosesAnalyticsAndRegainingItOpensThem()
         {
             using (GameRun run = new GameRun("0.5 0.25 -0.8"))
             {
                 string root = GameRun.Run("xwininfo", "-root").Split(' ').First(word => word.StartsWith("0x"));
                 GameRun.Run("xdotool", "windowfocus " + root);
                 GameRun.Wait(() => run.Output.EndsWith("analytics close\n"), "analytics close");
+                GameRun.Run("xdotool", "windowfocus " + GameRun.Run("xdotool", "search --pid " + Environment.ProcessId).Split('\n')[0]);
+                GameRun.Wait(() => run.Count("analytics open") == 2, "analytics open");
             }
         }
     }
