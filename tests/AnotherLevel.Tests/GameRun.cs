@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
@@ -82,16 +83,7 @@ namespace AnotherLevel.Tests
             return (rgb[0], rgb[1], rgb[2]);
         }
 
-        public byte[] Shot(int x, int y, int width, int height)
-        {
-            using (Process import = Process.Start(new ProcessStartInfo("import", $"-window root -crop {width}x{height}+{x}+{y} -depth 8 rgb:-") { RedirectStandardOutput = true }))
-            {
-                MemoryStream rgb = new MemoryStream();
-                import.StandardOutput.BaseStream.CopyTo(rgb);
-                import.WaitForExit();
-                return rgb.ToArray();
-            }
-        }
+        public byte[] Shot(int x, int y, int width, int height) => RunForBytes("import", $"-window root -crop {width}x{height}+{x}+{y} -depth 8 rgb:-");
 
         public void Tap(int x, int y)
         {
@@ -99,13 +91,16 @@ namespace AnotherLevel.Tests
             Thread.Sleep(300);
         }
 
-        public static string Run(string program, string arguments)
+        public static string Run(string program, string arguments) => Encoding.UTF8.GetString(RunForBytes(program, arguments));
+
+        static byte[] RunForBytes(string program, string arguments)
         {
             using (Process process = Process.Start(new ProcessStartInfo(program, arguments) { RedirectStandardOutput = true }))
             {
-                string answer = process.StandardOutput.ReadToEnd();
+                MemoryStream answer = new MemoryStream();
+                process.StandardOutput.BaseStream.CopyTo(answer);
                 process.WaitForExit();
-                return answer;
+                return answer.ToArray();
             }
         }
 
