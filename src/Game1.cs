@@ -338,7 +338,7 @@ namespace AnotherLevel
             if (thisAppState == appState.level)
             {
 
-                Vector2 roundBubblePosUpdatedByMe = roundBubbleOrig + roundBubblePos;
+                Vector2 roundBubbleCenter = roundBubbleOrig + roundBubblePos;
 
                 // Backgrounds are drawn first, then the bubbles, then the line overlays, so the
                 // scale marks stay visible on top of the bubbles.
@@ -346,29 +346,29 @@ namespace AnotherLevel
                 spriteBatch.Draw(vertBack, new Vector2(10, 87), Color.White);
                 spriteBatch.Draw(horizBack, new Vector2(116, 87), Color.White);
                 spriteBatch.Draw(roundBubble,
-                                new Rectangle((int)roundBubblePosUpdatedByMe.X - roundBubble.Width / 2, (int)roundBubblePosUpdatedByMe.Y - roundBubble.Height / 2, roundBubble.Width, roundBubble.Height),
+                                new Rectangle((int)roundBubbleCenter.X - roundBubble.Width / 2, (int)roundBubbleCenter.Y - roundBubble.Height / 2, roundBubble.Width, roundBubble.Height),
                                 Color.White);
 
-                Vector2 vertBubblePosMixed = vertBubbleOrig + vertBubblePos;
+                Vector2 vertBubbleCenter = vertBubbleOrig + vertBubblePos;
                 // The bubble's length along the vertical tube is its height.
                 float fullheight = vertBubble.Height;
                 // Narrows the vertical bubble as the cross-axis tilt grows: Acc.X = 0.5 gives 75%
                 // of the width, and the clamp keeps it between half and full width.
                 float newWidth = (float)(int)MathHelper.Clamp((vertBubble.Width * (1f - Math.Abs((float)(Acc.X * .5f)))), vertBubble.Width / 2, vertBubble.Width);
 
-                spriteBatch.Draw(vertBubble, new Rectangle((int)(vertBubblePosMixed.X - newWidth / 2), (int)(vertBubblePosMixed.Y - fullheight / 2), (int)newWidth, (int)fullheight), Color.White);
+                spriteBatch.Draw(vertBubble, new Rectangle((int)(vertBubbleCenter.X - newWidth / 2), (int)(vertBubbleCenter.Y - fullheight / 2), (int)newWidth, (int)fullheight), Color.White);
                 // Rotates the readout so it stays upright: when Acc.Y > 0 the phone is upside
                 // down, so 180° is added, and the X tilt adds 1.5 rad per g of extra turn. The
                 // origin is the text's centre, so it turns in place.
                 spriteBatch.DrawString(SmallFont, angleY.ToString("#0.0")+"°", new Vector2(55, 680), Color.White, (Acc.Y>0) ? (-(Acc.X * 1.5f) + MathHelper.ToRadians(180))*-1 : -(Acc.X* 1.5f), new Vector2(SmallFont.MeasureString(angleY.ToString("#0.0") + "°").X / 2, SmallFont.MeasureString(angleY.ToString("#0.0") + "°").Y / 2), 1.0f, SpriteEffects.None, 0);
 
                 
-                Vector2 horizBubblePosAdded = horizBubbleOrig + horizBubblePos;
+                Vector2 horizBubbleCenter = horizBubbleOrig + horizBubblePos;
                 // The same squash for the horizontal bubble, applied to its height and driven by
                 // Acc.Y.
-                float newWidth2 = (int)MathHelper.Clamp(horizBubble.Height * (1f - Math.Abs((float)(Acc.Y * .5f))), horizBubble.Height / 2, horizBubble.Height);
-                float height2 = horizBubble.Width;
-                spriteBatch.Draw(horizBubble, new Rectangle((int)(horizBubblePosAdded.X - (height2 / 2)), (int)(horizBubblePosAdded.Y - newWidth2 / 2), (int)height2, (int)newWidth2), Color.White);
+                float newHeight = (int)MathHelper.Clamp(horizBubble.Height * (1f - Math.Abs((float)(Acc.Y * .5f))), horizBubble.Height / 2, horizBubble.Height);
+                float fullWidth = horizBubble.Width;
+                spriteBatch.Draw(horizBubble, new Rectangle((int)(horizBubbleCenter.X - (fullWidth / 2)), (int)(horizBubbleCenter.Y - newHeight / 2), (int)fullWidth, (int)newHeight), Color.White);
                 
                 spriteBatch.DrawString(SmallFont, angleX.ToString("#0.0") + "°", new Vector2(400, 50), Color.White, (Acc.Y > 0) ? (-(Acc.X * 1.5f) + MathHelper.ToRadians(180)) * -1 : -(Acc.X * 1.5f), new Vector2(SmallFont.MeasureString(angleX.ToString("#0.0") + "°").X / 2, SmallFont.MeasureString(angleX.ToString("#0.0") + "°").Y / 2), 1.0f, SpriteEffects.None, 0);
 
