@@ -354,7 +354,7 @@ namespace AnotherLevel
                 float fullheight = vertBubble.Height;
                 // Narrows the vertical bubble as the cross-axis tilt grows: Acc.X = 0.5 gives 75%
                 // of the width, and the clamp keeps it between half and full width.
-                float newWidth = (float)(int)MathHelper.Clamp((vertBubble.Width * (1f - Math.Abs((float)(Acc.X * .5f)))), vertBubble.Width / 2, vertBubble.Width);
+                float newWidth = (int)MathHelper.Clamp(vertBubble.Width * (1f - Math.Abs(Acc.X * .5f)), vertBubble.Width / 2, vertBubble.Width);
 
                 spriteBatch.Draw(vertBubble, new Rectangle((int)(vertBubbleCenter.X - newWidth / 2), (int)(vertBubbleCenter.Y - fullheight / 2), (int)newWidth, (int)fullheight), Color.White);
                 // Rotates the readout so it stays upright: when Acc.Y > 0 the phone is upside
@@ -366,7 +366,7 @@ namespace AnotherLevel
                 Vector2 horizBubbleCenter = horizBubbleOrig + horizBubblePos;
                 // The same squash for the horizontal bubble, applied to its height and driven by
                 // Acc.Y.
-                float newHeight = (int)MathHelper.Clamp(horizBubble.Height * (1f - Math.Abs((float)(Acc.Y * .5f))), horizBubble.Height / 2, horizBubble.Height);
+                float newHeight = (int)MathHelper.Clamp(horizBubble.Height * (1f - Math.Abs(Acc.Y * .5f)), horizBubble.Height / 2, horizBubble.Height);
                 float fullWidth = horizBubble.Width;
                 spriteBatch.Draw(horizBubble, new Rectangle((int)(horizBubbleCenter.X - (fullWidth / 2)), (int)(horizBubbleCenter.Y - newHeight / 2), (int)fullWidth, (int)newHeight), Color.White);
                 
