@@ -275,9 +275,6 @@ namespace AnotherLevel
             zGraph.Add(Acc.Z);
             zGraph.pos.Y--;
 
-            // Captures the state before the footer tap is handled, so the toggle depends on the
-            // view the user saw, not on the memory-tap branch above.
-            appState currentState = thisAppState;
             // A tap counts when the finger lifts, using the last touched position, so a drag that
             // ends in a region is treated as a tap there.
             if (thisAppState == appState.level && fingerJustReleased)
@@ -310,7 +307,7 @@ namespace AnotherLevel
                 else
                 {
 
-                    if (currentState == appState.level)
+                    if (thisAppState == appState.level)
                     {
                         thisAppState = appState.graph;
                     }
